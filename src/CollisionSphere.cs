@@ -5,10 +5,9 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
 using SkinnedModel;
-using AvatarCustomAnimation;
+using CustomAvatarAnimation;
 
 namespace Avatar_SSBM
 {

@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using JigLibX.Geometry;
-using JigLibX.Physics;
-using JigLibX.Math;
-using JigLibX.Collision;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SkinnedModel;

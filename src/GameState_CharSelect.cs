@@ -1,7 +1,3 @@
-using JigLibX.Geometry;
-using JigLibX.Physics;
-using JigLibX.Math;
-using JigLibX.Collision;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SkinnedModel;

@@ -160,7 +160,7 @@ namespace Avatar_SSBM
             spriteBatch.Draw(selector_other, new Vector2(265, 296 + 57 * ItemSelected),
                 Color.White);
             // Only the alpha byte changes, so an alpha of 0 makes the trial notice invisible.
-            spriteBatch.Draw(noChanging, new Vector2(0, 292), new Color(255, 255, 255, (byte)trialAlpha));
+            spriteBatch.Draw(noChanging, new Vector2(0, 292), new Color(255, 255, 255, trialAlpha));
         }
 
         public override void MoveUp() { ItemSelected--; MIRIZOAudioEngine.GetInstance().PlaySound("menu_MOVE"); }

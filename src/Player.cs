@@ -6,10 +6,9 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
 using SkinnedModel;
-using AvatarCustomAnimation;
+using CustomAvatarAnimation;
 
 namespace Avatar_SSBM
 {
@@ -578,8 +577,7 @@ namespace Avatar_SSBM
         }
         /// <summary>
         /// launchVector is given as if facing right and is mirrored here for facing left. A dead
-        /// sphere is reused before a new one is added. Note that hitLag is passed only on the reuse
-        /// path.
+        /// sphere is reused before a new one is added.
         /// </summary>
         protected void AddAttackSphere(int radius, int offset, string boneName, int damage, int knockback, int startFrame, int frameLifeSpan, Vector2 launchVector, int hitLag, string attackID)
         {
@@ -597,6 +595,7 @@ namespace Avatar_SSBM
             if (cs == null)
             {
                 Col_Attack.Add(new CollisionSphere_Attack(radius, offset, boneName, this, game, damage, knockback, startFrame, frameLifeSpan, launchVector, attackID));
+                Col_Attack[Col_Attack.Count - 1].HitLag = hitLag;
             }
         }
         protected void RemoveAllAttackSpheres()

@@ -472,8 +472,8 @@ namespace Avatar_SSBM
 
 
                 // Fallback animations
-                customAnimations[(int)AnimationType.Celebrate] = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate);
-                customAnimations[(int)AnimationType.Dead] = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleCry);
+                customAnimations[(int)AnimationType.Victory] = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate);
+                customAnimations[(int)AnimationType.Defeat] = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleCry);
             }
 
             // Set directly rather than through playAnimation, so no clip is rewound and no sound
@@ -1177,12 +1177,14 @@ namespace Avatar_SSBM
 
 
             // Take the blow
-            XInput.MIRIZORumbleEngine.GetInstance().RumbleController(ControllerIndex, 200, new Microsoft.Xna.Framework.Vector2(0.76f, 0.5f));
+            MIRIZORumbleEngine.GetInstance().RumbleController(ControllerIndex, 200, new Microsoft.Xna.Framework.Vector2(0.76f, 0.5f));
             ParticleFactory.getInstance().makeP_Impact(other.Position);
             ParticleFactory.getInstance().makeP_Shockwave(other.Position, new Microsoft.Xna.Framework.Vector3(Game1.RandomNumber.Next(30, 50)));
             // Being hit cancels this player's own attack spheres.
             RemoveAllAttackSpheres();
             QueueAttackInfo(other.AttackID, (other.LifeSpan + 20));
+            // The match freezes for the landed hit's hit lag.
+            GameState_Playing.GetInstance(game).AddHitLag(other.HitLag);
 
             PlayerState = Avatar_SSBM.PlayerState.Hurt;
             // Next(8, 10) gives 8 or 9, since the upper bound is excluded, and the result is cast
@@ -1224,7 +1226,7 @@ namespace Avatar_SSBM
                 playAnimation(Avatar_SSBM.Player.AnimationType.Flying);
             }
 
-            XAudio.MIRIZOAudioEngine.GetInstance().PlaySound("impact");
+            MIRIZOAudioEngine.GetInstance().PlaySound("impact");
 
         }
         #endregion
