@@ -100,13 +100,23 @@ namespace Avatar_SSBM.Tests
             Frames(100);
         }
 
+        static FieldInfo Find(object target, string name)
+        {
+            FieldInfo field = null;
+            for (Type type = target as Type ?? target.GetType(); field == null && type != null; type = type.BaseType)
+                field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            return field;
+        }
+
+        /// <summary>A private field of an object, or a static one of a type.</summary>
         public static T Field<T>(object target, string name)
         {
-            Type type = target as Type ?? target.GetType();
-            FieldInfo field = null;
-            for (; field == null && type != null; type = type.BaseType)
-                field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            return (T)field.GetValue(target is Type ? null : target);
+            return (T)Find(target, name).GetValue(target is Type ? null : target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            Find(target, name).SetValue(target, value);
         }
 
         public void Dispose()
