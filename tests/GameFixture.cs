@@ -77,6 +77,7 @@ namespace Avatar_SSBM.Tests
             Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = true;
             for (int i = 0; i < 4; i++) Game.RemovePlayer((PlayerIndex)i);
             Game.ChangeGameState(GameState_MainMenu.GetInstance(Game));
+            GameState_MainMenu.GetInstance(Game).SetMiniState(null);
             Frames(2);
         }
 

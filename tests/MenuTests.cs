@@ -102,10 +102,12 @@ namespace Avatar_SSBM.Tests
                     GameFixture.Field<Microsoft.Xna.Framework.Audio.AudioEngine>(audio, "engine").GetCategory(name), "_volume")[0];
                 int sfx = Game1.SFXVolume, music = Game1.MusicVolume;
 
+                var pool = GameFixture.Field<System.Collections.Generic.List<Microsoft.Xna.Framework.Audio.Cue>>(audio, "sfxBank");
+                var before = pool.ToArray();
                 f.Press(One, 0, Left);
                 Assert.Equal(sfx - 1, Game1.SFXVolume);
                 Assert.Equal((sfx - 1) * 0.1f, volume("Default"), 3);
-                Assert.True(audio.HowManyActive("impact") >= 1);
+                Assert.Contains(pool, cue => cue.Name == "impact" && System.Array.IndexOf(before, cue) < 0);
                 f.Press(One, 0, Right);
                 Assert.Equal(sfx, Game1.SFXVolume);
 

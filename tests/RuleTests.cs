@@ -139,11 +139,17 @@ namespace Avatar_SSBM.Tests
             f.Do(() =>
             {
                 MIRIZOAudioEngine audio = MIRIZOAudioEngine.GetInstance();
+                List<Cue> pool = GameFixture.Field<List<Cue>>(audio, "sfxBank");
+                Cue[] before = pool.ToArray();
                 int played = 0;
                 while (audio.PlaySound("victory") && played < 30) played++;
                 Assert.InRange(played, 1, 20);
-                Assert.All(GameFixture.Field<List<Cue>>(audio, "sfxBank"), cue => Assert.True(cue.IsPlaying));
+                Assert.All(pool, cue => Assert.True(cue.IsPlaying));
                 Assert.False(audio.PlaySound("swoosh"));
+                // Cues of one name share their sound: put the pool back for the other tests.
+                pool.ForEach(cue => cue.Stop(AudioStopOptions.Immediate));
+                pool.Clear();
+                pool.AddRange(before);
 
                 audio.PlayMusic("Menu_1");
                 Cue menu = GameFixture.Field<Cue>(audio, "currentMusic");
