@@ -33,7 +33,6 @@ namespace CustomAvatarAnimation
 
     public class CustomAvatarAnimationPlayer : IAvatarAnimation
     {
-        private readonly string name;
         private readonly TimeSpan length;
         private readonly List<Keyframe> keyframes;
         private readonly List<ExpressionKeyframe> expressionKeyframes;
@@ -42,7 +41,6 @@ namespace CustomAvatarAnimation
 
         public CustomAvatarAnimationPlayer(string name, TimeSpan length, List<Keyframe> keyframes, List<ExpressionKeyframe> expressionKeyframes)
         {
-            this.name = name;
             this.length = length;
             this.keyframes = keyframes ?? new List<Keyframe>();
             this.expressionKeyframes = expressionKeyframes ?? new List<ExpressionKeyframe>();
