@@ -462,7 +462,7 @@ namespace Avatar_SSBM
                 // Colour bands with MAX_HEALTH 100: 70 and up is green, 30 to 69 is yellow, below
                 // 30 is red. The bar is 160 px at full health, so 50 health gives an 80 px bar.
                 if (Health >= MAX_HEALTH * 0.7f) color = Color.Green;
-                else if (Health >= MAX_HEALTH * 0.3f) color = Color.Yellow;
+                else if (Health * 10 >= MAX_HEALTH * 3) color = Color.Yellow;
                 else color = Color.Red;
                 if (Health > 0 && deathTimer <= 0)
                     spriteBatch.Draw(game.Empty, new Rectangle(128 + ((int)ControllerIndex * 256) + 79, 657, (int)((float)Health / (float)MAX_HEALTH * 160f), 24), color);

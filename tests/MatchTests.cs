@@ -300,6 +300,40 @@ namespace Avatar_SSBM.Tests
             });
         }
 
+        /// <summary>Reads one pixel of what the frame drew, before it is presented.</summary>
+        class PixelProbe : DrawableGameComponent
+        {
+            readonly Rectangle at;
+            readonly Color[] pixel = new Color[1];
+            public PixelProbe(Game game, int x, int y) : base(game) { at = new Rectangle(x, y, 1, 1); }
+            public Color Pixel { get { return pixel[0]; } }
+            public override void Draw(GameTime gameTime) { GraphicsDevice.GetBackBufferData(at, pixel, 0, 1); }
+        }
+
+        [Fact]
+        public void The_health_bar_turns_from_green_to_yellow_to_red()
+        {
+            f.Do(() =>
+            {
+                f.StartMatch<Level_Arena>();
+                // Fighter Two's bar starts 79 px into its HUD slot, at y 657.
+                PixelProbe probe = new PixelProbe(f.Game, 128 + 256 + 79 + 4, 669);
+                f.Game.Components.Add(probe);
+                Func<int, Color> bar = health =>
+                {
+                    GameFixture.SetField(P(1), "health", health);
+                    f.Frames(1);
+                    return probe.Pixel;
+                };
+                try
+                {
+                    Assert.Equal(new[] { Color.Green, Color.Yellow, Color.Yellow, Color.Red },
+                        new[] { bar(70), bar(69), bar(30), bar(29) });
+                }
+                finally { f.Game.Components.Remove(probe); }
+            });
+        }
+
         class VectorComparer : System.Collections.Generic.IEqualityComparer<Vector3>
         {
             public bool Equals(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 2; }

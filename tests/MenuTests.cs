@@ -102,6 +102,8 @@ namespace Avatar_SSBM.Tests
                     GameFixture.Field<Microsoft.Xna.Framework.Audio.AudioEngine>(audio, "engine").GetCategory(name), "_volume")[0];
                 int sfx = Game1.SFXVolume, music = Game1.MusicVolume;
 
+                // The rows stop at 0 and 2.
+                f.Press(One, 0, Up);
                 var pool = GameFixture.Field<System.Collections.Generic.List<Microsoft.Xna.Framework.Audio.Cue>>(audio, "sfxBank");
                 var before = pool.ToArray();
                 f.Press(One, 0, Left);
@@ -122,6 +124,7 @@ namespace Avatar_SSBM.Tests
                 // A on a volume row does nothing; on row 2 it closes, as B and Back do anywhere.
                 f.Press(One, Buttons.A);
                 Assert.NotNull(Menu.CurrentMiniState);
+                f.Press(One, 0, Down);
                 f.Press(One, 0, Down);
                 f.Press(One, Buttons.A);
                 Assert.Null(Menu.CurrentMiniState);
