@@ -37,6 +37,7 @@ namespace CustomAvatarAnimation
         private readonly List<Keyframe> keyframes;
         private readonly List<ExpressionKeyframe> expressionKeyframes;
         private readonly Matrix[] boneTransforms = AvatarAnimation.CreateBindPose();
+        private readonly IList<Matrix> boneTransformsView;
         private AvatarExpression expression;
 
         public CustomAvatarAnimationPlayer(string name, TimeSpan length, List<Keyframe> keyframes, List<ExpressionKeyframe> expressionKeyframes)
@@ -44,12 +45,13 @@ namespace CustomAvatarAnimation
             this.length = length;
             this.keyframes = keyframes ?? new List<Keyframe>();
             this.expressionKeyframes = expressionKeyframes ?? new List<ExpressionKeyframe>();
+            boneTransformsView = Array.AsReadOnly(boneTransforms);
             Update(TimeSpan.Zero, false);
         }
 
         public IList<Matrix> BoneTransforms
         {
-            get { return Array.AsReadOnly(boneTransforms); }
+            get { return boneTransformsView; }
         }
 
         public TimeSpan CurrentPosition { get; set; }

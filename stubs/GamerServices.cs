@@ -216,6 +216,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         private static readonly Matrix[] bindPose = new Matrix[BoneCount];
         private static readonly int[] parentBones = new int[BoneCount];
+        private static readonly IList<Matrix> bindPoseView = Array.AsReadOnly(bindPose);
+        private static readonly IList<int> parentBonesView = Array.AsReadOnly(parentBones);
 
         static AvatarRenderer()
         {
@@ -243,12 +245,12 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public IList<Matrix> BindPose
         {
-            get { return Array.AsReadOnly(bindPose); }
+            get { return bindPoseView; }
         }
 
         public IList<int> ParentBones
         {
-            get { return Array.AsReadOnly(parentBones); }
+            get { return parentBonesView; }
         }
 
         public Matrix World { get; set; } = Matrix.Identity;
@@ -292,7 +294,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public class AvatarAnimation : IAvatarAnimation
     {
-        private static readonly Matrix[] bindPose = CreateBindPose();
+        private static readonly IList<Matrix> bindPose = Array.AsReadOnly(CreateBindPose());
 
         public AvatarAnimation(AvatarAnimationPreset preset)
         {
@@ -300,7 +302,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public IList<Matrix> BoneTransforms
         {
-            get { return Array.AsReadOnly(bindPose); }
+            get { return bindPose; }
         }
 
         public TimeSpan CurrentPosition { get; set; }
