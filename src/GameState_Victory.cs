@@ -138,7 +138,7 @@ namespace Avatar_SSBM
                 // The winner's character and pillar are raised by 75 units.
                 if(game.PlayerList[0].ControllerIndex == winningPlayer)offset = 75; else offset = 0;
                 game.PlayerList[0].DrawMenuCharacter(new Vector3(-180, -80+offset, 60), MathHelper.ToRadians(180), view, projection);
-                game.DrawModel(pillarModel, Matrix.CreateTranslation(new Vector3(-180-5, -80 + offset, 60)), view, projection);
+                game.DrawModel(pillarModel, Matrix.CreateTranslation(new Vector3(-180, -80 + offset, 60 - 5)), view, projection);
             }
             if (game.PlayerList[1] != null){
                 if(game.PlayerList[1].ControllerIndex == winningPlayer)offset = 75; else offset = 0;

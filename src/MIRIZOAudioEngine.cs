@@ -136,11 +136,11 @@ namespace Avatar_SSBM
 			if (trackName == null || trackName == "")
 				trackName = "Silence";
 
-			// Asking for the track already playing does nothing, so it does not restart. The old
-			// cue is not stopped here.
+			// Asking for the track already playing does nothing, so it does not restart.
 			if (trackName != currentMusic.Name)
             {
-                // Prepare another instance of the music cue
+                // Stop the old track, then prepare another instance of the music cue
+                currentMusic.Stop(AudioStopOptions.Immediate);
                 currentMusic = soundBank.GetCue(trackName);    
                 currentMusic.Play();
             }

@@ -1057,8 +1057,8 @@ namespace Avatar_SSBM
             if (gamer != null)
             {
                 // Loads the picture synchronously on the calling thread.
-                System.IO.Stream picStream = gamer.GetProfile().GetGamerPicture();
-                PlayerPic = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(game.GraphicsDevice, picStream);
+                using (System.IO.Stream picStream = gamer.GetProfile().GetGamerPicture())
+                    PlayerPic = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(game.GraphicsDevice, picStream);
             }
             else
                 PlayerPic = null;

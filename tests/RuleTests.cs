@@ -134,7 +134,7 @@ namespace Avatar_SSBM.Tests
         }
 
         [Fact]
-        public void Twenty_effects_play_at_once_and_music_asked_for_again_is_not_restarted()
+        public void Twenty_effects_play_at_once_and_new_music_stops_the_old_but_the_same_is_not_restarted()
         {
             f.Do(() =>
             {

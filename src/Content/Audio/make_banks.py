@@ -17,7 +17,7 @@ CUES = [("Silence", 1, 0, 0.1, True), ("Menu_1", 1, 220, 1, True), ("Action_1", 
 
 def settings():
     # Header (77 bytes), then categories (10 bytes each), then their names.
-    cats = [(0xFF, 0x02, b"Default"), (1, 0x03, b"Music")]
+    cats = [(0xFF, 0x02, b"Default"), (0xFF, 0x03, b"Music")]
     cat_off = 77
     names_off = cat_off + 10 * len(cats)
     head = b"XGSF" + struct.pack("<HHHIIB7H11I", 0, 42, 0, 0, 0, 1, len(cats), 0, 0, 0, 0, 0, 0,
