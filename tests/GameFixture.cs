@@ -126,6 +126,15 @@ namespace Avatar_SSBM.Tests
         }
     }
 
+    /// <summary>Vectors closer than the given distance count as equal.</summary>
+    public class Near : System.Collections.Generic.IEqualityComparer<Vector3>
+    {
+        readonly float within;
+        public Near(float within) { this.within = within; }
+        public bool Equals(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < within; }
+        public int GetHashCode(Vector3 v) { return 0; }
+    }
+
     [CollectionDefinition("Game")]
     public class GameCollection : ICollectionFixture<GameFixture> { }
 }

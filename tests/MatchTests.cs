@@ -272,11 +272,11 @@ namespace Avatar_SSBM.Tests
                     return Game1.Camera.Position;
                 };
                 Vector3 camera = frame(new Vector3(0, 50, 0), new Vector3(40, 50, 0));
-                Assert.Equal(new Vector3(20, 75, 265), camera, new VectorComparer());
+                Assert.Equal(new Vector3(20, 75, 265), camera, new Near(2));
                 camera = frame(new Vector3(-300, 50, 0), new Vector3(300, 50, 0));
-                Assert.Equal(new Vector3(0, 75, 600), camera, new VectorComparer());
+                Assert.Equal(new Vector3(0, 75, 600), camera, new Near(2));
                 camera = frame(new Vector3(-1000, 500, 0), new Vector3(-990, 500, 0));
-                Assert.Equal(new Vector3(-425, 225, 265), camera, new VectorComparer());
+                Assert.Equal(new Vector3(-425, 225, 265), camera, new Near(2));
             });
         }
 
@@ -332,12 +332,6 @@ namespace Avatar_SSBM.Tests
                 }
                 finally { f.Game.Components.Remove(probe); }
             });
-        }
-
-        class VectorComparer : System.Collections.Generic.IEqualityComparer<Vector3>
-        {
-            public bool Equals(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 2; }
-            public int GetHashCode(Vector3 v) { return 0; }
         }
     }
 }

@@ -28,8 +28,8 @@ namespace Avatar_SSBM.Tests
             Box a = new Box(0, 0, 2, 2);
             Assert.Equal(Vector3.Zero, a.Push(new Box(2, 0, 2, 2)));
             Assert.Equal(new Vector3(-0.5f, 0, 0), a.Push(new Box(1.5f, 0, 2, 2)));
-            Assert.Equal(new Vector3(0, -0.2f, 0), a.Push(new Box(0, 1.8f, 2, 2)), new Near());
-            Assert.Equal(new Vector3(0, 0.2f, 0), a.Push(new Box(0, -1.8f, 2, 2)), new Near());
+            Assert.Equal(new Vector3(0, -0.2f, 0), a.Push(new Box(0, 1.8f, 2, 2)), new Near(0.001f));
+            Assert.Equal(new Vector3(0, 0.2f, 0), a.Push(new Box(0, -1.8f, 2, 2)), new Near(0.001f));
             // A tie keeps X.
             Assert.Equal(new Vector3(-0.5f, 0, 0), a.Push(new Box(1.5f, 1.5f, 2, 2)));
         }
@@ -160,12 +160,6 @@ namespace Avatar_SSBM.Tests
                 Assert.True(GameFixture.Field<Cue>(audio, "currentMusic").IsPlaying);
                 Assert.False(menu.IsPlaying);
             });
-        }
-
-        class Near : IEqualityComparer<Vector3>
-        {
-            public bool Equals(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 0.001f; }
-            public int GetHashCode(Vector3 v) { return 0; }
         }
     }
 }
