@@ -1,4 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using CustomAvatarAnimation;
 
 namespace Avatar_SSBM
 {
@@ -18,15 +25,15 @@ namespace Avatar_SSBM
 
         #region Avatar Vars
 
-        public Microsoft.Xna.Framework.GamerServices.AvatarRenderer AvatarModel = null;
-        public Microsoft.Xna.Framework.GamerServices.AvatarAnimation AvatarAnimation = null;
+        public AvatarRenderer AvatarModel = null;
+        public AvatarAnimation AvatarAnimation = null;
 
-        private Microsoft.Xna.Framework.GamerServices.AvatarDescription avatarDescription;
-        private Microsoft.Xna.Framework.GamerServices.IAvatarAnimation[] customAnimations;
-        private Microsoft.Xna.Framework.GamerServices.AvatarExpression customExpression = new Microsoft.Xna.Framework.GamerServices.AvatarExpression();
+        private AvatarDescription avatarDescription;
+        private IAvatarAnimation[] customAnimations;
+        private AvatarExpression customExpression = new AvatarExpression();
 
-        private System.Collections.Generic.List<Microsoft.Xna.Framework.Matrix> bonesWorldSpace;
-        private System.Collections.Generic.IList<Microsoft.Xna.Framework.Matrix> currentBoneTransforms;
+        private List<Matrix> bonesWorldSpace;
+        private IList<Matrix> currentBoneTransforms;
 
         #endregion
 
@@ -34,7 +41,7 @@ namespace Avatar_SSBM
 
         #endregion
 
-        private Avatar_SSBM.Player.AnimationType CurrentAnimation;
+        private AnimationType CurrentAnimation;
 
         #endregion
 
@@ -45,9 +52,9 @@ namespace Avatar_SSBM
         /// For example, Position.Y 100 with Dimensions.Y 88 gives a centre at Y 56. The avatar
         /// world matrix is translated here.
         /// </summary>
-        private Microsoft.Xna.Framework.Vector3 AvatarCenter
+        private Vector3 AvatarCenter
         {
-            get { return new Microsoft.Xna.Framework.Vector3(Position.X, (Position.Y - (Dimensions.Y * 0.5f)), Position.Z); }
+            get { return new Vector3(Position.X, (Position.Y - (Dimensions.Y * 0.5f)), Position.Z); }
         }
 
         #endregion
@@ -57,10 +64,10 @@ namespace Avatar_SSBM
         /// <summary>
         ///  - cstor
         /// </summary>
-        public Player_Avatar(Microsoft.Xna.Framework.Vector3 position, Microsoft.Xna.Framework.Vector3 dimensions, Game1 game, Microsoft.Xna.Framework.PlayerIndex pIndex)
+        public Player_Avatar(Vector3 position, Vector3 dimensions, Game1 game, PlayerIndex pIndex)
             : base(position, game.CubeModel, dimensions, game.Empty, game, pIndex)
         {
-            AvatarAnimation = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Stand1);
+            AvatarAnimation = new AvatarAnimation(AvatarAnimationPreset.Stand1);
 
             #region Initial Player Attributes
 
@@ -119,38 +126,38 @@ namespace Avatar_SSBM
         /// from boneToUpdate in the same loop, so this relies on every parent index being lower
         /// than its child's; otherwise a bone would combine with last frame's parent matrix.
         /// </summary>
-        private static void BonesToWorldSpace(Microsoft.Xna.Framework.GamerServices.AvatarRenderer renderer, System.Collections.Generic.IList<Microsoft.Xna.Framework.Matrix> boneTransforms, System.Collections.Generic.List<Microsoft.Xna.Framework.Matrix> boneToUpdate)
+        private static void BonesToWorldSpace(AvatarRenderer renderer, IList<Matrix> boneTransforms, List<Matrix> boneToUpdate)
         {
             // find out how many bones there are that I can render
-            int count = Microsoft.Xna.Framework.GamerServices.AvatarRenderer.BoneCount;
+            int count = AvatarRenderer.BoneCount;
 
-            System.Collections.Generic.IList<Microsoft.Xna.Framework.Matrix> bindPose = renderer.BindPose;
+            IList<Matrix> bindPose = renderer.BindPose;
 
-            System.Collections.Generic.IList<Microsoft.Xna.Framework.Matrix> currentPose = boneTransforms;
+            IList<Matrix> currentPose = boneTransforms;
 
-            System.Collections.Generic.IList<int> parentBones = renderer.ParentBones;
+            IList<int> parentBones = renderer.ParentBones;
 
             for (int i = 0; i < count; i++)
             {
                 // A parent index of -1 marks a root bone, which is placed relative to the
                 // renderer's World matrix, so scale, facing and position are already included in
                 // the result.
-                Microsoft.Xna.Framework.Matrix relativeMatrix = (parentBones[i] != -1) ? boneToUpdate[parentBones[i]] : renderer.World;
+                Matrix relativeMatrix = (parentBones[i] != -1) ? boneToUpdate[parentBones[i]] : renderer.World;
                 // XNA uses row vectors, so the order is pose, then bind pose, then parent.
                 // Swapping the operands gives wrong positions.
-                boneToUpdate[i] = Microsoft.Xna.Framework.Matrix.Multiply(Microsoft.Xna.Framework.Matrix.Multiply(currentPose[i], bindPose[i]), relativeMatrix);
+                boneToUpdate[i] = Matrix.Multiply(Matrix.Multiply(currentPose[i], bindPose[i]), relativeMatrix);
             }
         }
         /// <summary>
         /// Calculates where the bounding spheres are in world space after any animation has been applied
         /// </summary>
-        protected override void UpdateBoundingSpheres(Microsoft.Xna.Framework.GameTime gameTime)
+        protected override void UpdateBoundingSpheres(GameTime gameTime)
         {
             #region Update based on Avi Render pose
             // While the renderer is still loading, bonesWorldSpace keeps its last values. Before
             // the first ready frame those are the identity matrices set in loadAnimationContent,
             // so the spheres collapse to the origin.
-            if (AvatarModel.State == Microsoft.Xna.Framework.GamerServices.AvatarRendererState.Ready)
+            if (AvatarModel.State == AvatarRendererState.Ready)
             {
                 BonesToWorldSpace(AvatarModel, currentBoneTransforms, bonesWorldSpace);
             }
@@ -178,8 +185,8 @@ namespace Avatar_SSBM
             velocity.Y = JUMP_POWER;
             // Only in the Ready state does the jump animation play. An air jump made during an
             // attack keeps the attack animation.
-            if (PlayerState == Avatar_SSBM.PlayerState.Ready)
-                playAnimation(Avatar_SSBM.Player.AnimationType.Jump);
+            if (PlayerState == PlayerState.Ready)
+                playAnimation(AnimationType.Jump);
         }
 
         #endregion
@@ -190,11 +197,11 @@ namespace Avatar_SSBM
         protected override void Attack_A()
         {
             //            life   Coll         bone    damage   kb   kbGrowth  kbBase   direction      viz      tag            dependency
-            AddAttackSphere(12,     2,      "SpecialLeft",     4,    10,     0,       10,      new Microsoft.Xna.Framework.Vector2(0.2f, 1.5f),         10,      "A");
+            AddAttackSphere(12,     2,      "SpecialLeft",     4,    10,     0,       10,      new Vector2(0.2f, 1.5f),         10,      "A");
 
             // Cuts horizontal speed to a quarter so the jab is thrown almost in place.
             velocity.X *= 0.25f;
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_A);
+            playAnimation(AnimationType.Attack_A);
             QueueSound("swoosh", 33);
         }
 
@@ -212,10 +219,10 @@ namespace Avatar_SSBM
                 velocity.X = -(RUN_SPEED + 5);
 
             //             life   Coll         bone   damage  kb  kbGrowth   baseKB  direction                     viz      tag             dependency
-            AddAttackSphere(13,     2,        "ToeLeft",    3,    10,     6,       8,     new Microsoft.Xna.Framework.Vector2(0.75f, 1.25f),       10,      "Dash1");
-            AddAttackSphere(15,     2,        "ToeRight",   3,    10,     18,      8,     new Microsoft.Xna.Framework.Vector2(1.25f, 1.25f),       10,      "Dash2");
+            AddAttackSphere(13,     2,        "ToeLeft",    3,    10,     6,       8,     new Vector2(0.75f, 1.25f),       10,      "Dash1");
+            AddAttackSphere(15,     2,        "ToeRight",   3,    10,     18,      8,     new Vector2(1.25f, 1.25f),       10,      "Dash2");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_Dash);
+            playAnimation(AnimationType.Attack_Dash);
             QueueSound("swoosh", 66);
             QueueSound("swoosh", 264);
         }
@@ -237,20 +244,20 @@ namespace Avatar_SSBM
 
 
             //             life   Coll         bone    damage  kb  kbGrowth   baseKB  direction                     viz      tag             dependency
-            AddAttackSphere(14,     2,     "ToeRight",    8,    10,     2,       9,     new Microsoft.Xna.Framework.Vector2(1.5f, 1.25f),        10,      "FTilt");
+            AddAttackSphere(14,     2,     "ToeRight",    8,    10,     2,       9,     new Vector2(1.5f, 1.25f),        10,      "FTilt");
 
 
             velocity.X *= 0.25f;
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_FTilt);
+            playAnimation(AnimationType.Attack_FTilt);
             QueueSound("swoosh", 33);
         }
         protected override void Attack_UTilt()
         {
             //             life   Coll         bone    damage  kb  kbGrowth   baseKB  direction                     viz      tag             dependency
-            AddAttackSphere(14,     2,     "SpecialLeft",    9,    10,     3,       9,     new Microsoft.Xna.Framework.Vector2(0.2f, 3f),          10,      "UTilt");
+            AddAttackSphere(14,     2,     "SpecialLeft",    9,    10,     3,       9,     new Vector2(0.2f, 3f),          10,      "UTilt");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_UTilt);
+            playAnimation(AnimationType.Attack_UTilt);
             QueueSound("swoosh", 66);
         }
         protected override void Attack_DTilt()
@@ -261,9 +268,9 @@ namespace Avatar_SSBM
                 velocity.X -= 6;
 
             //             life   Coll         bone    damage  kb  kbGrowth   baseKB  direction                     viz      tag             dependency
-            AddAttackSphere(14,     2,     "ToeLeft",    7,    10,     4,       12,     new Microsoft.Xna.Framework.Vector2(0.75f, 2.25f),       10,      "DTilt");
+            AddAttackSphere(14,     2,     "ToeLeft",    7,    10,     4,       12,     new Vector2(0.75f, 2.25f),       10,      "DTilt");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_DTilt);
+            playAnimation(AnimationType.Attack_DTilt);
             QueueSound("swoosh", 66);
         }
 
@@ -284,28 +291,28 @@ namespace Avatar_SSBM
             }
 
             //             life   Coll        bone      damage  kb    kbGrowthKnockBase   direction                     viz           tag         dependancy
-            AddAttackSphere(16,     2,     "SpecialLeft",   12,     10,     21,      10,     new Microsoft.Xna.Framework.Vector2(2.5f, 1.25f),       60,        "FSmash");
+            AddAttackSphere(16,     2,     "SpecialLeft",   12,     10,     21,      10,     new Vector2(2.5f, 1.25f),       60,        "FSmash");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_FSmash);
+            playAnimation(AnimationType.Attack_FSmash);
             QueueSound("swoosh", 330);
         }
         protected override void Attack_USmash()
         {
             //             life   Coll        bone      damage  kb    kbGrowthKnockBase   direction                     viz           tag         dependancy
-            AddAttackSphere(16,     2,     "SpecialLeft",   14,     10,     22,      10,     new Microsoft.Xna.Framework.Vector2(0.75f, 4f),         75,        "USmash");
+            AddAttackSphere(16,     2,     "SpecialLeft",   14,     10,     22,      10,     new Vector2(0.75f, 4f),         75,        "USmash");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_USmash);
+            playAnimation(AnimationType.Attack_USmash);
             QueueSound("swoosh", 330);
         }
 
         protected override void Attack_DSmash()
         {
             //             life   Coll        bone      damage  kb    kbGrowthKnockBase   direction                     viz           tag         dependancy
-            AddAttackSphere(16,     2,     "ToeRight",   9,     10,     14,      10,     new Microsoft.Xna.Framework.Vector2(-2.5f, 2f),         40,        "DSmash1");
-            AddAttackSphere(16,     2,     "ToeRight",   9,     10,     30,      10,     new Microsoft.Xna.Framework.Vector2(2.5f, 2f),          50,        "DSmash2");
+            AddAttackSphere(16,     2,     "ToeRight",   9,     10,     14,      10,     new Vector2(-2.5f, 2f),         40,        "DSmash1");
+            AddAttackSphere(16,     2,     "ToeRight",   9,     10,     30,      10,     new Vector2(2.5f, 2f),          50,        "DSmash2");
 
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_DSmash);
+            playAnimation(AnimationType.Attack_DSmash);
             QueueSound("swoosh", 231);
             QueueSound("swoosh", 462);
         }
@@ -318,24 +325,24 @@ namespace Avatar_SSBM
         protected override void Attack_NAir()
         {
             //             life   Coll       bone      damage  kb    kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(22,     2,     "Neck",    1,       10,     3,       4,     new Microsoft.Xna.Framework.Vector2(0.25f, 0.5f),        0,        "NAir1");
-            AddAttackSphere(22,     2,     "Neck",    1,       10,    10,       4,     new Microsoft.Xna.Framework.Vector2(-0.25f, 0.5f),       0,        "NAir2");
-            AddAttackSphere(22,     2,     "Neck",    1,       10,    17,       4,     new Microsoft.Xna.Framework.Vector2(0.25f, 0.5f),        0,        "NAir3");
-            AddAttackSphere(22,     2,     "Neck",    1,       10,    24,       4,     new Microsoft.Xna.Framework.Vector2(-0.25f, 0.5f),       0,        "NAir4");
+            AddAttackSphere(22,     2,     "Neck",    1,       10,     3,       4,     new Vector2(0.25f, 0.5f),        0,        "NAir1");
+            AddAttackSphere(22,     2,     "Neck",    1,       10,    10,       4,     new Vector2(-0.25f, 0.5f),       0,        "NAir2");
+            AddAttackSphere(22,     2,     "Neck",    1,       10,    17,       4,     new Vector2(0.25f, 0.5f),        0,        "NAir3");
+            AddAttackSphere(22,     2,     "Neck",    1,       10,    24,       4,     new Vector2(-0.25f, 0.5f),       0,        "NAir4");
 
             //             life   Coll       bone      damage  kb    kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(20,     -15,     "Root",    1,       10,     3,       4,     new Microsoft.Xna.Framework.Vector2(0.5f, 0.75f),        0,        "NAir1");
-            AddAttackSphere(20,     -15,     "Root",    1,       10,    10,       4,     new Microsoft.Xna.Framework.Vector2(-0.5f, 0.75f),       0,        "NAir2");
-            AddAttackSphere(20,     -15,     "Root",    1,       10,    17,       4,     new Microsoft.Xna.Framework.Vector2(0.5f, 0.75f),        0,        "NAir3");
-            AddAttackSphere(20,     -15,     "Root",    1,       10,    24,       4,     new Microsoft.Xna.Framework.Vector2(-0.5f, 0.75f),       0,        "NAir4");
+            AddAttackSphere(20,     -15,     "Root",    1,       10,     3,       4,     new Vector2(0.5f, 0.75f),        0,        "NAir1");
+            AddAttackSphere(20,     -15,     "Root",    1,       10,    10,       4,     new Vector2(-0.5f, 0.75f),       0,        "NAir2");
+            AddAttackSphere(20,     -15,     "Root",    1,       10,    17,       4,     new Vector2(0.5f, 0.75f),        0,        "NAir3");
+            AddAttackSphere(20,     -15,     "Root",    1,       10,    24,       4,     new Vector2(-0.5f, 0.75f),       0,        "NAir4");
 
             //             life   Coll       bone      damage  kb    kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(18,     -55,     "Root",    2,       10,     3,       4,     new Microsoft.Xna.Framework.Vector2(0.75f, 1f),         10,        "NAir1");
-            AddAttackSphere(18,     -55,     "Root",    2,       10,    10,       4,     new Microsoft.Xna.Framework.Vector2(-0.75f, 1f),        10,        "NAir2");
-            AddAttackSphere(18,     -55,     "Root",    3,       10,    17,       4,     new Microsoft.Xna.Framework.Vector2(0.75f, 1f),         10,        "NAir3");
-            AddAttackSphere(18,     -55,     "Root",    3,       10,    24,       4,     new Microsoft.Xna.Framework.Vector2(-0.75f, 1f),        10,        "NAir4");
+            AddAttackSphere(18,     -55,     "Root",    2,       10,     3,       4,     new Vector2(0.75f, 1f),         10,        "NAir1");
+            AddAttackSphere(18,     -55,     "Root",    2,       10,    10,       4,     new Vector2(-0.75f, 1f),        10,        "NAir2");
+            AddAttackSphere(18,     -55,     "Root",    3,       10,    17,       4,     new Vector2(0.75f, 1f),         10,        "NAir3");
+            AddAttackSphere(18,     -55,     "Root",    3,       10,    24,       4,     new Vector2(-0.75f, 1f),        10,        "NAir4");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_NAir);
+            playAnimation(AnimationType.Attack_NAir);
             QueueSound("swoosh", 33);
             QueueSound("swoosh", 165);
             QueueSound("swoosh", 330);
@@ -343,33 +350,33 @@ namespace Avatar_SSBM
         protected override void Attack_FAir()
         {
             //             life     Coll      bone    damage   kb  kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(14,     2,     "ToeLeft",    7,      10,     3,       13,    new Microsoft.Xna.Framework.Vector2(2f, 1.5f),         20,        "FAir");
+            AddAttackSphere(14,     2,     "ToeLeft",    7,      10,     3,       13,    new Vector2(2f, 1.5f),         20,        "FAir");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_FAir);
+            playAnimation(AnimationType.Attack_FAir);
             QueueSound("swoosh", 33);
         }
         protected override void Attack_BAir()
         {
             //             life     Coll      bone    damage   kb  kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(13,     2,     "ToeLeft",    10,      10,    8,       10,    new Microsoft.Xna.Framework.Vector2(-2.5f, 1f),        30,        "BAir");
+            AddAttackSphere(13,     2,     "ToeLeft",    10,      10,    8,       10,    new Vector2(-2.5f, 1f),        30,        "BAir");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_BAir);
+            playAnimation(AnimationType.Attack_BAir);
             QueueSound("swoosh", 99);
         }
         protected override void Attack_UAir()
         {
             //             life     Coll      bone    damage   kb  kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(13,     2,     "ToeLeft",    8,      10,     8,       8,     new Microsoft.Xna.Framework.Vector2(0.75f, 2.75f),     15,        "UAir");
+            AddAttackSphere(13,     2,     "ToeLeft",    8,      10,     8,       8,     new Vector2(0.75f, 2.75f),     15,        "UAir");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_UAir);
+            playAnimation(AnimationType.Attack_UAir);
             QueueSound("swoosh", 99);
         }
         protected override void Attack_DAir()
         {
             //             life     Coll         bone    damage   kb  kbGrowth   baseKB  direction                     viz           tag             dependency
-            AddAttackSphere(17,     0,     "SpecialRight",    14,      10,    23,       7,    new Microsoft.Xna.Framework.Vector2(0.5f, -4.5f),      50,        "DAir");
+            AddAttackSphere(17,     0,     "SpecialRight",    14,      10,    23,       7,    new Vector2(0.5f, -4.5f),      50,        "DAir");
 
-            playAnimation(Avatar_SSBM.Player.AnimationType.Attack_DAir);
+            playAnimation(AnimationType.Attack_DAir);
             QueueSound("swoosh", 363);
         }
 
@@ -381,99 +388,99 @@ namespace Avatar_SSBM
         {
             // Slots are indexed by (int)AnimationType. A type with no loaded clip stays null, and
             // playAnimation skips it.
-            customAnimations = new Microsoft.Xna.Framework.GamerServices.IAvatarAnimation[26];
+            customAnimations = new IAvatarAnimation[26];
 
             // One matrix per avatar bone. The count must match the indices used by
             // BonesToWorldSpace and the collision spheres.
-            bonesWorldSpace = new System.Collections.Generic.List<Microsoft.Xna.Framework.Matrix>(Microsoft.Xna.Framework.GamerServices.AvatarRenderer.BoneCount);
+            bonesWorldSpace = new List<Matrix>(AvatarRenderer.BoneCount);
 
             // use the bind pose for the first world space calc
-            for (int i = 0; i < Microsoft.Xna.Framework.GamerServices.AvatarRenderer.BoneCount; i++)
-                bonesWorldSpace.Add(Microsoft.Xna.Framework.Matrix.Identity);
+            for (int i = 0; i < AvatarRenderer.BoneCount; i++)
+                bonesWorldSpace.Add(Matrix.Identity);
 
 
             // create the custom animations
             {
-                CustomAvatarAnimation.CustomAvatarAnimationData data = null;
+                CustomAvatarAnimationData data = null;
 
                 // Idle
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Idle");
-                customAnimations[(int)AnimationType.Idle] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Idle");
+                customAnimations[(int)AnimationType.Idle] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Walk
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Walk");
-                customAnimations[(int)AnimationType.Walk] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Walk");
+                customAnimations[(int)AnimationType.Walk] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Run
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Run");
-                customAnimations[(int)AnimationType.Run] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Run");
+                customAnimations[(int)AnimationType.Run] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Jump
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Jump");
-                customAnimations[(int)AnimationType.Jump] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Jump");
+                customAnimations[(int)AnimationType.Jump] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // MidAir
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/MidAir");
-                customAnimations[(int)AnimationType.MidAir] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/MidAir");
+                customAnimations[(int)AnimationType.MidAir] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // PreFall
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/PreFall");
-                customAnimations[(int)AnimationType.PreFall] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/PreFall");
+                customAnimations[(int)AnimationType.PreFall] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Fall
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Fall");
-                customAnimations[(int)AnimationType.Fall] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Fall");
+                customAnimations[(int)AnimationType.Fall] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Land
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Land");
-                customAnimations[(int)AnimationType.Land] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Land");
+                customAnimations[(int)AnimationType.Land] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Hurt1
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Hurt1");
-                customAnimations[(int)AnimationType.Hurt1] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Hurt1");
+                customAnimations[(int)AnimationType.Hurt1] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Hurt2
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Hurt2");
-                customAnimations[(int)AnimationType.Hurt2] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Hurt2");
+                customAnimations[(int)AnimationType.Hurt2] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Flying
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Flying");
-                customAnimations[(int)AnimationType.Flying] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Flying");
+                customAnimations[(int)AnimationType.Flying] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
 
                 // Attack_A
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_A");
-                customAnimations[(int)AnimationType.Attack_A] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_A");
+                customAnimations[(int)AnimationType.Attack_A] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_FTilt
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_FTilt");
-                customAnimations[(int)AnimationType.Attack_FTilt] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_FTilt");
+                customAnimations[(int)AnimationType.Attack_FTilt] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_Dash
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_Dash");
-                customAnimations[(int)AnimationType.Attack_Dash] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_Dash");
+                customAnimations[(int)AnimationType.Attack_Dash] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_FSmash
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_FSmash");
-                customAnimations[(int)AnimationType.Attack_FSmash] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_FSmash");
+                customAnimations[(int)AnimationType.Attack_FSmash] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_UTilt
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_UTilt");
-                customAnimations[(int)AnimationType.Attack_UTilt] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_UTilt");
+                customAnimations[(int)AnimationType.Attack_UTilt] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_DTilt
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_DTilt");
-                customAnimations[(int)AnimationType.Attack_DTilt] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_DTilt");
+                customAnimations[(int)AnimationType.Attack_DTilt] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_NAir
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_NAir");
-                customAnimations[(int)AnimationType.Attack_NAir] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_NAir");
+                customAnimations[(int)AnimationType.Attack_NAir] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_FAir
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_FAir");
-                customAnimations[(int)AnimationType.Attack_FAir] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_FAir");
+                customAnimations[(int)AnimationType.Attack_FAir] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_DAir
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_DAir");
-                customAnimations[(int)AnimationType.Attack_DAir] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_DAir");
+                customAnimations[(int)AnimationType.Attack_DAir] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_BAir
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_BAir");
-                customAnimations[(int)AnimationType.Attack_BAir] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_BAir");
+                customAnimations[(int)AnimationType.Attack_BAir] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_UAir
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_UAir");
-                customAnimations[(int)AnimationType.Attack_UAir] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_UAir");
+                customAnimations[(int)AnimationType.Attack_UAir] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_USmash
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_USmash");
-                customAnimations[(int)AnimationType.Attack_USmash] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_USmash");
+                customAnimations[(int)AnimationType.Attack_USmash] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
                 // Attack_DSmash
-                data = game.Content.Load<CustomAvatarAnimation.CustomAvatarAnimationData>("Models/Players/Avatar/Attack_DSmash");
-                customAnimations[(int)AnimationType.Attack_DSmash] = new CustomAvatarAnimation.CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
+                data = game.Content.Load<CustomAvatarAnimationData>("Models/Players/Avatar/Attack_DSmash");
+                customAnimations[(int)AnimationType.Attack_DSmash] = new CustomAvatarAnimationPlayer(data.Name, data.Length, data.Keyframes, data.ExpressionKeyframes);
 
 
                 // Fallback animations
-                customAnimations[(int)AnimationType.Victory] = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate);
-                customAnimations[(int)AnimationType.Defeat] = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleCry);
+                customAnimations[(int)AnimationType.Victory] = new AvatarAnimation(AvatarAnimationPreset.Celebrate);
+                customAnimations[(int)AnimationType.Defeat] = new AvatarAnimation(AvatarAnimationPreset.MaleCry);
             }
 
             // Set directly rather than through playAnimation, so no clip is rewound and no sound
@@ -483,7 +490,7 @@ namespace Avatar_SSBM
         /// <summary>
         /// Begin playing the desired animation from its start
         /// </summary>
-        protected override void playAnimation(Avatar_SSBM.Player.AnimationType animType)
+        protected override void playAnimation(AnimationType animType)
         {
             int desiredAnim = (int)animType;
 
@@ -495,8 +502,8 @@ namespace Avatar_SSBM
 
             // Rewinds before switching, so an animation that was interrupted starts again from
             // frame 0 the next time it plays.
-            customAnimations[desiredAnim].CurrentPosition = System.TimeSpan.Zero;
-            CurrentAnimation = (Avatar_SSBM.Player.AnimationType)desiredAnim;
+            customAnimations[desiredAnim].CurrentPosition = TimeSpan.Zero;
+            CurrentAnimation = (AnimationType)desiredAnim;
             // Every switch cuts the sounds already queued. The attack methods call QueueSound
             // after playAnimation for this reason; in the other order their swoosh would be cut at
             // once.
@@ -506,20 +513,20 @@ namespace Avatar_SSBM
         /// Update the animation and some other things
         /// </summary>
         /// <param name="gameTime">Time</param>
-        protected override void updateAnimations(Microsoft.Xna.Framework.GameTime gameTime)
+        protected override void updateAnimations(GameTime gameTime)
         {
             // Scale 60 is the in-match size. DrawMenuCharacter uses 80, and the two are set
             // separately. rotationY is negated here, while the menu passes its angle unchanged.
-            AvatarModel.World = Microsoft.Xna.Framework.Matrix.CreateScale(60) * Microsoft.Xna.Framework.Matrix.CreateRotationY(-rotationY) 
-                                * Microsoft.Xna.Framework.Matrix.CreateRotationZ(rotationZ) * Microsoft.Xna.Framework.Matrix.CreateTranslation(AvatarCenter);
+            AvatarModel.World = Matrix.CreateScale(60) * Matrix.CreateRotationY(-rotationY) 
+                                * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateTranslation(AvatarCenter);
 
             AvatarModel.Projection = Game1.Camera.ProjectionMatrix;
             AvatarModel.View = Game1.Camera.ViewMatrix;
 
 
-            AvatarModel.AmbientLightColor = new Microsoft.Xna.Framework.Vector3(game.CurrentLevel.Lighting_AmbientColour.X, game.CurrentLevel.Lighting_AmbientColour.Y, game.CurrentLevel.Lighting_AmbientColour.Z);
-            AvatarModel.LightColor = new Microsoft.Xna.Framework.Vector3(game.CurrentLevel.Lighting_DiffuseColour.X, game.CurrentLevel.Lighting_DiffuseColour.Y, game.CurrentLevel.Lighting_DiffuseColour.Z);
-            AvatarModel.LightDirection = new Microsoft.Xna.Framework.Vector3(game.CurrentLevel.Lighting_DiffuseDirection.X, game.CurrentLevel.Lighting_DiffuseDirection.Y, game.CurrentLevel.Lighting_DiffuseDirection.Z);
+            AvatarModel.AmbientLightColor = new Vector3(game.CurrentLevel.Lighting_AmbientColour.X, game.CurrentLevel.Lighting_AmbientColour.Y, game.CurrentLevel.Lighting_AmbientColour.Z);
+            AvatarModel.LightColor = new Vector3(game.CurrentLevel.Lighting_DiffuseColour.X, game.CurrentLevel.Lighting_DiffuseColour.Y, game.CurrentLevel.Lighting_DiffuseColour.Z);
+            AvatarModel.LightDirection = new Vector3(game.CurrentLevel.Lighting_DiffuseDirection.X, game.CurrentLevel.Lighting_DiffuseDirection.Y, game.CurrentLevel.Lighting_DiffuseDirection.Z);
 
             // see if the anim has ended..
             bool animEnded = ((customAnimations[(int)CurrentAnimation].CurrentPosition + gameTime.ElapsedGameTime) >= customAnimations[(int)CurrentAnimation].Length);
@@ -527,49 +534,49 @@ namespace Avatar_SSBM
             {
                 // Attack and hurt states are ended only by their animation finishing, so an
                 // animation that never ends would keep the player locked in that state.
-                if (PlayerState == Avatar_SSBM.PlayerState.Attacking)
-                    PlayerState = Avatar_SSBM.PlayerState.Ready;
-                if (PlayerState == Avatar_SSBM.PlayerState.Hurt)
-                    PlayerState = Avatar_SSBM.PlayerState.Ready;
+                if (PlayerState == PlayerState.Attacking)
+                    PlayerState = PlayerState.Ready;
+                if (PlayerState == PlayerState.Hurt)
+                    PlayerState = PlayerState.Ready;
 
                 // Clips not listed here, such as Idle, Walk, Run, MidAir and Fall, simply loop.
                 switch (CurrentAnimation)
                 {
                     // straight transitions
-                    case Avatar_SSBM.Player.AnimationType.Jump: playAnimation(Avatar_SSBM.Player.AnimationType.MidAir); break;
-                    case Avatar_SSBM.Player.AnimationType.PreFall: playAnimation(Avatar_SSBM.Player.AnimationType.Fall); break;
-                    case Avatar_SSBM.Player.AnimationType.Land: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_A: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_FTilt: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_UTilt: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_DTilt: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_Dash: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_FSmash: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_USmash: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_DSmash: playAnimation(Avatar_SSBM.Player.AnimationType.Idle); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_NAir: playAnimation(Avatar_SSBM.Player.AnimationType.Fall); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_BAir: playAnimation(Avatar_SSBM.Player.AnimationType.Fall); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_UAir: playAnimation(Avatar_SSBM.Player.AnimationType.Fall); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_FAir: playAnimation(Avatar_SSBM.Player.AnimationType.Fall); break;
-                    case Avatar_SSBM.Player.AnimationType.Attack_DAir: playAnimation(Avatar_SSBM.Player.AnimationType.Fall); break;
+                    case AnimationType.Jump: playAnimation(AnimationType.MidAir); break;
+                    case AnimationType.PreFall: playAnimation(AnimationType.Fall); break;
+                    case AnimationType.Land: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_A: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_FTilt: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_UTilt: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_DTilt: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_Dash: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_FSmash: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_USmash: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_DSmash: playAnimation(AnimationType.Idle); break;
+                    case AnimationType.Attack_NAir: playAnimation(AnimationType.Fall); break;
+                    case AnimationType.Attack_BAir: playAnimation(AnimationType.Fall); break;
+                    case AnimationType.Attack_UAir: playAnimation(AnimationType.Fall); break;
+                    case AnimationType.Attack_FAir: playAnimation(AnimationType.Fall); break;
+                    case AnimationType.Attack_DAir: playAnimation(AnimationType.Fall); break;
 
-                    case Avatar_SSBM.Player.AnimationType.Hurt1: 
+                    case AnimationType.Hurt1: 
                         if(onGround)
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Idle); 
+                            playAnimation(AnimationType.Idle); 
                         else
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Fall); 
+                            playAnimation(AnimationType.Fall); 
                     break;
-                    case Avatar_SSBM.Player.AnimationType.Hurt2: 
+                    case AnimationType.Hurt2: 
                         if(onGround)
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Idle); 
+                            playAnimation(AnimationType.Idle); 
                         else
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Fall); 
+                            playAnimation(AnimationType.Fall); 
                     break;
                 }
             }
 
             // update avatar
-            if (AvatarModel.State == Microsoft.Xna.Framework.GamerServices.AvatarRendererState.Ready)
+            if (AvatarModel.State == AvatarRendererState.Ready)
             {
                 customAnimations[(int)CurrentAnimation].Update(gameTime.ElapsedGameTime, true);
                 currentBoneTransforms = customAnimations[(int)CurrentAnimation].BoneTransforms;
@@ -579,7 +586,7 @@ namespace Avatar_SSBM
 
         #endregion
 
-        public override void customUpdate(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void customUpdate(GameTime gameTime)
         {
             base.customUpdate(gameTime);
         }
@@ -588,12 +595,12 @@ namespace Avatar_SSBM
         /// Updates keystates and runs along the animation timeline
         /// </summary>
         /// <param name="gameTime">Time</param>
-        protected override void updateInput(Microsoft.Xna.Framework.GameTime gameTime)
+        protected override void updateInput(GameTime gameTime)
         {
             #region Desired Input Updates
 
             // attack_x
-            if (gps.Buttons.X == Microsoft.Xna.Framework.Input.ButtonState.Pressed && pgps.Buttons.X != Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+            if (gps.Buttons.X == ButtonState.Pressed && pgps.Buttons.X != ButtonState.Pressed)
                 desiredInput_X = INPUT_WINDOW;
             // Counts the buffer down by this frame's elapsed milliseconds. The next check clamps
             // it at 0 so a long frame cannot leave it negative.
@@ -602,14 +609,14 @@ namespace Avatar_SSBM
             if (desiredInput_X < 0)
                 desiredInput_X = 0;
             // attack_y
-            if (gps.Buttons.Y == Microsoft.Xna.Framework.Input.ButtonState.Pressed && pgps.Buttons.Y != Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+            if (gps.Buttons.Y == ButtonState.Pressed && pgps.Buttons.Y != ButtonState.Pressed)
                 desiredInput_Y = INPUT_WINDOW;
             if (desiredInput_Y > 0)
                 desiredInput_Y -= gameTime.ElapsedGameTime.Milliseconds;
             if (desiredInput_Y < 0)
                 desiredInput_Y = 0;
             // jump_A
-            if (gps.Buttons.A == Microsoft.Xna.Framework.Input.ButtonState.Pressed && pgps.Buttons.A != Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+            if (gps.Buttons.A == ButtonState.Pressed && pgps.Buttons.A != ButtonState.Pressed)
                 desiredInput_A = INPUT_WINDOW;
             if (desiredInput_A > 0)
                 desiredInput_A -= gameTime.ElapsedGameTime.Milliseconds;
@@ -623,7 +630,7 @@ namespace Avatar_SSBM
             // Order inside Ready: movement first, then the Y attack, then the X attack, then the
             // jump. An attack returns early, so on that frame the jump, the air animation checks
             // and the speed limits are all skipped.
-            if (PlayerState == Avatar_SSBM.PlayerState.Ready)
+            if (PlayerState == PlayerState.Ready)
             {
                 #region Horizontal Movements
                 if (onGround)
@@ -631,9 +638,9 @@ namespace Avatar_SSBM
                     if (Math.Abs(gps.ThumbSticks.Left.X) > THUMBSTICK_THRESSHOLD_WALK)
                     {
                         if (Math.Abs(gps.ThumbSticks.Left.X) > THUMBSTICK_THRESSHOLD_RUN)
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Run);
+                            playAnimation(AnimationType.Run);
                         else
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Walk);
+                            playAnimation(AnimationType.Walk);
 
                         if (gps.ThumbSticks.Left.X > 0)
                         {
@@ -654,8 +661,8 @@ namespace Avatar_SSBM
 
                         // Land is left alone so the landing clip can finish and move on to Idle by
                         // itself.
-                        if ((int)CurrentAnimation != 0 && CurrentAnimation != Avatar_SSBM.Player.AnimationType.Land)
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Idle);
+                        if ((int)CurrentAnimation != 0 && CurrentAnimation != AnimationType.Land)
+                            playAnimation(AnimationType.Idle);
                     }
                 }
                 else
@@ -736,7 +743,7 @@ namespace Avatar_SSBM
                     // Clearing the buffer stops the same press from firing a second attack once
                     // the state returns to Ready.
                     desiredInput_Y = 0;
-                    PlayerState = Avatar_SSBM.PlayerState.Attacking;
+                    PlayerState = PlayerState.Attacking;
                     return;
                 }
 
@@ -799,7 +806,7 @@ namespace Avatar_SSBM
                     }
 
                     desiredInput_X = 0;
-                    PlayerState = Avatar_SSBM.PlayerState.Attacking;
+                    PlayerState = PlayerState.Attacking;
                     return;
                 }
                 #endregion
@@ -832,28 +839,28 @@ namespace Avatar_SSBM
                 {
                     // Walking off a ledge goes straight to Fall and skips PreFall.
                     if (previousOnGround && Velocity.Y < 0)
-                        playAnimation(Avatar_SSBM.Player.AnimationType.Fall);
+                        playAnimation(AnimationType.Fall);
                     else
                     {
                         // When rising, Jump is replayed only if MidAir has not started yet, so the
                         // Jump to MidAir handover is not reset every frame.
                         if (Velocity.Y > 0 && CurrentAnimation != AnimationType.MidAir)
-                            playAnimation(Avatar_SSBM.Player.AnimationType.Jump);
+                            playAnimation(AnimationType.Jump);
                         else if (Velocity.Y < 0 && CurrentAnimation != AnimationType.Fall)
-                            playAnimation(Avatar_SSBM.Player.AnimationType.PreFall);
+                            playAnimation(AnimationType.PreFall);
                     }
                 }
                 else
                 {
                     if (!previousOnGround)
-                        playAnimation(Avatar_SSBM.Player.AnimationType.Land);
+                        playAnimation(AnimationType.Land);
                 }
 
 
                 // Short hop. Releasing A while still rising faster than JUMP_POWER * 0.35, which
                 // is 6.3, halves the rise. The 18 from a jump becomes 9 if A is released on the
                 // next frame.
-                if (gps.Buttons.A != Microsoft.Xna.Framework.Input.ButtonState.Pressed && pgps.Buttons.A == Microsoft.Xna.Framework.Input.ButtonState.Pressed && velocity.Y > (JUMP_POWER * 0.35f))
+                if (gps.Buttons.A != ButtonState.Pressed && pgps.Buttons.A == ButtonState.Pressed && velocity.Y > (JUMP_POWER * 0.35f))
                     velocity.Y *= 0.5f;
                 #endregion
                 #region Speed Limiting
@@ -892,7 +899,7 @@ namespace Avatar_SSBM
                 }
                 #endregion
             }
-            else if (PlayerState == Avatar_SSBM.PlayerState.Attacking)
+            else if (PlayerState == PlayerState.Attacking)
             {
 
                 #region Horizontal Movement
@@ -903,8 +910,8 @@ namespace Avatar_SSBM
                     // and updateAnimations sets Ready.
                     if (!previousOnGround)
                     {
-                        PlayerState = Avatar_SSBM.PlayerState.Attacking;
-                        playAnimation(Avatar_SSBM.Player.AnimationType.Land);
+                        PlayerState = PlayerState.Attacking;
+                        playAnimation(AnimationType.Land);
                         RemoveAllAttackSpheres();
                     }
 
@@ -961,12 +968,12 @@ namespace Avatar_SSBM
                 }
                 #endregion
                 #region Jump Height Limiting
-                if (gps.Buttons.A != Microsoft.Xna.Framework.Input.ButtonState.Pressed && pgps.Buttons.A == Microsoft.Xna.Framework.Input.ButtonState.Pressed && velocity.Y > (JUMP_POWER * 0.35f))
+                if (gps.Buttons.A != ButtonState.Pressed && pgps.Buttons.A == ButtonState.Pressed && velocity.Y > (JUMP_POWER * 0.35f))
                     velocity.Y *= 0.5f;
                 #endregion
 
             }
-            else if (PlayerState == Avatar_SSBM.PlayerState.Hurt)
+            else if (PlayerState == PlayerState.Hurt)
             {
                 // In the Hurt state, the stick moves the position directly and does not change
                 // velocity, so knockback cannot be cancelled, only nudged by 1.5 per frame.
@@ -979,16 +986,16 @@ namespace Avatar_SSBM
                 }
 
             }
-            else if (PlayerState == Avatar_SSBM.PlayerState.Shield)
+            else if (PlayerState == PlayerState.Shield)
             {
 
             }
-            else if (PlayerState == Avatar_SSBM.PlayerState.Flying)
+            else if (PlayerState == PlayerState.Flying)
             {
                 // Half weight while launched. The model is then tilted along the direction of
                 // travel, turned by 180 degrees.
                 Weight = WEIGHT * 0.5f;
-                rotationZ = Entity3D.Vector2ToRadians(new Microsoft.Xna.Framework.Vector2(Velocity.X, Velocity.Y)) + Microsoft.Xna.Framework.MathHelper.ToRadians(180);
+                rotationZ = Entity3D.Vector2ToRadians(new Vector2(Velocity.X, Velocity.Y)) + MathHelper.ToRadians(180);
             }
 
 
@@ -1019,7 +1026,7 @@ namespace Avatar_SSBM
             if (Game1.Debug)
             {
                 DrawBoundingSpheres();
-                game.DrawCollisionModel(game.CubeModel, Position, Dimensions, Microsoft.Xna.Framework.Color.White);
+                game.DrawCollisionModel(game.CubeModel, Position, Dimensions, Color.White);
             }
             #endregion
         }
@@ -1033,12 +1040,12 @@ namespace Avatar_SSBM
             // AvatarModel is null, which is why the menu methods check for null.
             UnloadAvatar();
 
-            Microsoft.Xna.Framework.GamerServices.SignedInGamer gamer = Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[ControllerIndex];
+            SignedInGamer gamer = Gamer.SignedInGamers[ControllerIndex];
             if (gamer != null && !forceRandom)
             {
                 // Asynchronous. LoadAvatarDescription runs when the profile data arrives, not
                 // during this call.
-                Microsoft.Xna.Framework.GamerServices.AvatarDescription.BeginGetFromGamer(gamer, LoadAvatarDescription, null);
+                AvatarDescription.BeginGetFromGamer(gamer, LoadAvatarDescription, null);
             }
             else
             {
@@ -1053,12 +1060,12 @@ namespace Avatar_SSBM
         /// </summary>
         public void LoadGamerPic()
         {
-            Microsoft.Xna.Framework.GamerServices.SignedInGamer gamer = Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[ControllerIndex];
+            SignedInGamer gamer = Gamer.SignedInGamers[ControllerIndex];
             if (gamer != null)
             {
                 // Loads the picture synchronously on the calling thread.
-                using (System.IO.Stream picStream = gamer.GetProfile().GetGamerPicture())
-                    PlayerPic = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(game.GraphicsDevice, picStream);
+                using (Stream picStream = gamer.GetProfile().GetGamerPicture())
+                    PlayerPic = Texture2D.FromStream(game.GraphicsDevice, picStream);
             }
             else
                 PlayerPic = null;
@@ -1067,15 +1074,15 @@ namespace Avatar_SSBM
         /// <summary>
         /// Pull the character
         /// </summary>
-        private void LoadAvatarDescription(System.IAsyncResult result)
+        private void LoadAvatarDescription(IAsyncResult result)
         {
-            avatarDescription = Microsoft.Xna.Framework.GamerServices.AvatarDescription.EndGetFromGamer(result);
+            avatarDescription = AvatarDescription.EndGetFromGamer(result);
 
             // A gamer without a valid avatar gets a random one. The height used below then comes
             // from that random description, because LoadRandomAvatar replaces avatarDescription.
             if (avatarDescription.IsValid)
             {
-                AvatarModel = new Microsoft.Xna.Framework.GamerServices.AvatarRenderer(avatarDescription);
+                AvatarModel = new AvatarRenderer(avatarDescription);
                 AvatarModel.Projection = Game1.Camera.ProjectionMatrix;
             }
             else
@@ -1089,8 +1096,8 @@ namespace Avatar_SSBM
         }
         private void LoadRandomAvatar()
         {
-            avatarDescription = Microsoft.Xna.Framework.GamerServices.AvatarDescription.CreateRandom();
-            AvatarModel = new Microsoft.Xna.Framework.GamerServices.AvatarRenderer(avatarDescription);
+            avatarDescription = AvatarDescription.CreateRandom();
+            AvatarModel = new AvatarRenderer(avatarDescription);
             AvatarModel.Projection = Game1.Camera.ProjectionMatrix;
 
             RefreshPlayerAttributes(avatarDescription.Height);
@@ -1125,35 +1132,35 @@ namespace Avatar_SSBM
                 dimensions.Y = 76;
         }
 
-        public override void UpdateMenuCharacter(Microsoft.Xna.Framework.GameTime gameTime, int animation)
+        public override void UpdateMenuCharacter(GameTime gameTime, int animation)
         {
             // The renderer may be missing while the avatar reloads.
             if (AvatarModel == null)
                 return;
 
             // Update Lighting Scenario
-            AvatarModel.AmbientLightColor = new Microsoft.Xna.Framework.Vector3(0.5f, 0.5f, 0.8f);
-            AvatarModel.LightColor = new Microsoft.Xna.Framework.Vector3(0.8f, 0.8f, 0.8f);
-            AvatarModel.LightDirection = new Microsoft.Xna.Framework.Vector3(1.0f, -1.0f, -1.0f);
+            AvatarModel.AmbientLightColor = new Vector3(0.5f, 0.5f, 0.8f);
+            AvatarModel.LightColor = new Vector3(0.8f, 0.8f, 0.8f);
+            AvatarModel.LightDirection = new Vector3(1.0f, -1.0f, -1.0f);
 
             // Set the Animation
-            playAnimation((Avatar_SSBM.Player.AnimationType)animation);
+            playAnimation((AnimationType)animation);
 
             // update animations & transforms
-            if (AvatarModel.State == Microsoft.Xna.Framework.GamerServices.AvatarRendererState.Ready)
+            if (AvatarModel.State == AvatarRendererState.Ready)
             {
                 customAnimations[(int)CurrentAnimation].Update(gameTime.ElapsedGameTime, true);
                 currentBoneTransforms = customAnimations[(int)CurrentAnimation].BoneTransforms;
             }
         }
 
-        public override void DrawMenuCharacter(Microsoft.Xna.Framework.Vector3 _position, float rotY_radians, Microsoft.Xna.Framework.Matrix view, Microsoft.Xna.Framework.Matrix proj)
+        public override void DrawMenuCharacter(Vector3 _position, float rotY_radians, Matrix view, Matrix proj)
         {
             if (AvatarModel == null)
                 return;
 
             // first
-            AvatarModel.World = Microsoft.Xna.Framework.Matrix.CreateScale(80) * Microsoft.Xna.Framework.Matrix.CreateRotationY(rotY_radians) * Microsoft.Xna.Framework.Matrix.CreateTranslation(_position);
+            AvatarModel.World = Matrix.CreateScale(80) * Matrix.CreateRotationY(rotY_radians) * Matrix.CreateTranslation(_position);
             AvatarModel.View = view;
             AvatarModel.Projection = proj;
 
@@ -1177,23 +1184,23 @@ namespace Avatar_SSBM
 
 
             // Take the blow
-            MIRIZORumbleEngine.GetInstance().RumbleController(ControllerIndex, 200, new Microsoft.Xna.Framework.Vector2(0.76f, 0.5f));
+            MIRIZORumbleEngine.GetInstance().RumbleController(ControllerIndex, 200, new Vector2(0.76f, 0.5f));
             ParticleFactory.getInstance().makeP_Impact(other.Position);
-            ParticleFactory.getInstance().makeP_Shockwave(other.Position, new Microsoft.Xna.Framework.Vector3(Game1.RandomNumber.Next(30, 50)));
+            ParticleFactory.getInstance().makeP_Shockwave(other.Position, new Vector3(Game1.RandomNumber.Next(30, 50)));
             // Being hit cancels this player's own attack spheres.
             RemoveAllAttackSpheres();
             QueueAttackInfo(other.AttackID, (other.LifeSpan + 20));
             // The match freezes for the landed hit's hit lag.
             GameState_Playing.GetInstance(game).AddHitLag(other.HitLag);
 
-            PlayerState = Avatar_SSBM.PlayerState.Hurt;
+            PlayerState = PlayerState.Hurt;
             // Next(8, 10) gives 8 or 9, since the upper bound is excluded, and the result is cast
             // straight to AnimationType.
-            playAnimation((Avatar_SSBM.Player.AnimationType)Game1.RandomNumber.Next(8, 10));
+            playAnimation((AnimationType)Game1.RandomNumber.Next(8, 10));
             lastHitBy = (int)(other.Owner.ControllerIndex);
             lastHitByTimer = KILL_CREDIT_TIME;
             // Knockback replaces the current velocity completely. Z is zeroed to keep play in 2D.
-            velocity = new Microsoft.Xna.Framework.Vector3(other.LaunchVector.X, other.LaunchVector.Y, 0);
+            velocity = new Vector3(other.LaunchVector.X, other.LaunchVector.Y, 0);
 
             // Health is tested before the damage is taken. The hit that brings it to zero still
             // uses normal knockback, and only the next hit launches.
@@ -1218,12 +1225,12 @@ namespace Avatar_SSBM
             else
             {
                 // Send flying
-                PlayerState = Avatar_SSBM.PlayerState.Flying;
+                PlayerState = PlayerState.Flying;
                 // The launch always has a speed of 25, whatever the strength of the hit. Only its
                 // direction comes from the attack.
                 velocity.Normalize();
                 velocity *= 25;
-                playAnimation(Avatar_SSBM.Player.AnimationType.Flying);
+                playAnimation(AnimationType.Flying);
             }
 
             MIRIZOAudioEngine.GetInstance().PlaySound("impact");
