@@ -457,7 +457,7 @@ namespace Avatar_SSBM
             // draw the health meter...
             if (Lives > 0)
             {
-                spriteBatch.Draw(game.HUD, new Vector2(128 + ((int)ControllerIndex * 256), 588), new Color(255, 255, 255, 255));
+                spriteBatch.Draw(game.HUD, new Vector2(128 + ((int)ControllerIndex * 256), 588), Color.White);
                 Color color = Color.White;
                 // Colour bands with MAX_HEALTH 100: 70 and up is green, 30 to 69 is yellow, below
                 // 30 is red. The bar is 160 px at full health, so 50 health gives an 80 px bar.
@@ -465,7 +465,7 @@ namespace Avatar_SSBM
                 else if (Health * 10 >= MAX_HEALTH * 3) color = Color.Yellow;
                 else color = Color.Red;
                 if (Health > 0 && deathTimer <= 0)
-                    spriteBatch.Draw(game.Empty, new Rectangle(128 + ((int)ControllerIndex * 256) + 79, 657, (int)((float)Health / (float)MAX_HEALTH * 160f), 24), color);
+                    spriteBatch.Draw(game.Empty, new Rectangle(128 + ((int)ControllerIndex * 256) + 79, 657, (int)((float)Health / MAX_HEALTH * 160f), 24), color);
 
                 // draw number of lives in HUD
                 Vector2 lCounterLoc = new Vector2(128 + ((int)ControllerIndex * 256) + 100, 598);
@@ -583,11 +583,11 @@ namespace Avatar_SSBM
         {
             if (!Right) launchVector.X *= -1;
             CollisionSphere_Attack cs = null;
-            foreach (CollisionSphere_Attack asphere in Col_Attack)
+            foreach (CollisionSphere_Attack sphere in Col_Attack)
             {
-                if (!asphere.Alive)
+                if (!sphere.Alive)
                 {
-                    cs = asphere;
+                    cs = sphere;
                     cs.SetMoreParameters(radius, offset, boneName, this, damage, knockback, startFrame, frameLifeSpan, launchVector, hitLag, attackID);
                     break;
                 }

@@ -78,7 +78,7 @@ namespace Avatar_SSBM
             AIR_SPEED = 6.5f;
             ACCEL_SPEED_GROUND = 0.9f;
             ACCEL_SPEED_AIR = 0.8f;
-            DEACCEL_SPEED_GROUND = (float)THUMBSTICK_THRESSHOLD_RUN;
+            DEACCEL_SPEED_GROUND = THUMBSTICK_THRESSHOLD_RUN;
             DEACCEL_SPEED_AIR = 0.9f;
             MAX_FALLSPEED = 8f;
             MAX_JUMPS = 2;
@@ -164,13 +164,13 @@ namespace Avatar_SSBM
             
 
             // update the Player_Collision Spheres
-            foreach (CollisionSphere_Player ckp in Col_Player)
-                ckp.customUpdate(bonesWorldSpace, gameTime);
+            foreach (CollisionSphere_Player sphere in Col_Player)
+                sphere.customUpdate(bonesWorldSpace, gameTime);
 
             // update the Attack_Collision Spheres
-            foreach (CollisionSphere_Attack ca in Col_Attack)
-                if (ca.Alive)
-                    ca.customUpdate(bonesWorldSpace, gameTime);
+            foreach (CollisionSphere_Attack sphere in Col_Attack)
+                if (sphere.Alive)
+                    sphere.customUpdate(bonesWorldSpace, gameTime);
             #endregion
         }
 
@@ -503,7 +503,7 @@ namespace Avatar_SSBM
             // Rewinds before switching, so an animation that was interrupted starts again from
             // frame 0 the next time it plays.
             customAnimations[desiredAnim].CurrentPosition = TimeSpan.Zero;
-            CurrentAnimation = (AnimationType)desiredAnim;
+            CurrentAnimation = animType;
             // Every switch cuts the sounds already queued. The attack methods call QueueSound
             // after playAnimation for this reason; in the other order their swoosh would be cut at
             // once.
@@ -661,7 +661,7 @@ namespace Avatar_SSBM
 
                         // Land is left alone so the landing clip can finish and move on to Idle by
                         // itself.
-                        if ((int)CurrentAnimation != 0 && CurrentAnimation != AnimationType.Land)
+                        if (CurrentAnimation != AnimationType.Idle && CurrentAnimation != AnimationType.Land)
                             playAnimation(AnimationType.Idle);
                     }
                 }
@@ -891,11 +891,11 @@ namespace Avatar_SSBM
 
 
                 // A down smash of the stick on the ground lets the player drop through platforms
-                // for 200 units of passThruTimer.
+                // for PASSTHRU_TIME milliseconds.
                 if (onGround && SmashEvent == SmashDirection.Down)
                 {
                     PassThru = true;
-                    passThruTimer = 200;
+                    passThruTimer = PASSTHRU_TIME;
                 }
                 #endregion
             }
