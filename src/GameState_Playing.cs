@@ -178,7 +178,7 @@ namespace Avatar_SSBM
                     if (outroTimer <= 60)
                     {
                         // If no fighter has lives left, the winner stays PlayerIndex.One.
-                        PlayerIndex winner = 0;
+                        PlayerIndex winner = PlayerIndex.One;
                         for (int i = 0; i < 4; i++)
                         {
                             if(game.PlayerList[i] != null && game.PlayerList[i].Lives > 0)
@@ -323,14 +323,12 @@ namespace Avatar_SSBM
                 {
                     foreach (CollisionSphere_Attack attackSphere in player.GetActiveAttackSpheres())
                     {
-                        CollisionSphere_Attack attackSphereToAdd = attackSphere;
-                        attackSpheres.Add(attackSphereToAdd);
+                        attackSpheres.Add(attackSphere);
                     }
                 }
             }
-            foreach (CollisionSphere_Attack collideLhs in attackSpheres)
+            foreach (CollisionSphere_Attack lhs in attackSpheres)
             {
-                CollisionSphere_Attack lhs = collideLhs;
                 foreach (CollisionSphere_Attack collideRhs in attackSpheres)
                 {
                     //same thing
@@ -349,38 +347,32 @@ namespace Avatar_SSBM
         /// </summary>
         private void PerformAllCollisions()
         {
-            List<CollisionSphere> sphereList1 = new List<CollisionSphere>();
-            List<CollisionSphere> sphereList2 = new List<CollisionSphere>();
-            Player player;
-            foreach (Player src_player in game.PlayerList)
+            List<CollisionSphere> attackSpheres = new List<CollisionSphere>();
+            List<CollisionSphere> playerSpheres = new List<CollisionSphere>();
+            foreach (Player player in game.PlayerList)
             {
-                player = src_player;
                 if (player != null)
                 {
                     foreach (CollisionSphere_Attack attackSphere in player.GetActiveAttackSpheres())
                     {
-                        CollisionSphere attackSphereToAdd = attackSphere;
-                        sphereList1.Add(attackSphereToAdd);
+                        attackSpheres.Add(attackSphere);
                     }
                 }
             }
-            foreach (Player src_player in game.PlayerList)
+            foreach (Player player in game.PlayerList)
             {
-                player = src_player;
                 if (player != null && player.Lives > 0 && player.DeathTimer <= 0)
                 {
                     foreach (CollisionSphere_Player sphere in player.GetActivePlayerSpheres())
                     {
-                        CollisionSphere sphereToAdd = sphere;
-                        sphereList2.Add(sphereToAdd);
+                        playerSpheres.Add(sphere);
                     }
                 }
             }
             //collide with those list
-            foreach (CollisionSphere collideLhs in sphereList1)
+            foreach (CollisionSphere lhs in attackSpheres)
             {
-                CollisionSphere lhs = collideLhs;
-                foreach (CollisionSphere collideRhs in sphereList2)
+                foreach (CollisionSphere collideRhs in playerSpheres)
                 {
                     //same thing
                     if (lhs == collideRhs || lhs.Owner == collideRhs.Owner)
