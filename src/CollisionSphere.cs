@@ -50,7 +50,7 @@ namespace Avatar_SSBM
         {
             Position = new Vector3(Offset, 0, 0);
             int boneIndex = skinningData.BoneIndices[BoneName];
-            BoundingSphere sphere = new BoundingSphere(Position, (float)Radius);
+            BoundingSphere sphere = new BoundingSphere(Position, Radius);
             sphere = sphere.Transform(worldTransforms[boneIndex]);
             Position = sphere.Center;
         }
@@ -131,7 +131,7 @@ namespace Avatar_SSBM
                     boneIndex = 0;
                     break;
             }
-            BoundingSphere sphere = new BoundingSphere(Position, (float)Radius);
+            BoundingSphere sphere = new BoundingSphere(Position, Radius);
             sphere = sphere.Transform(worldTransforms[boneIndex]);
             Position = sphere.Center;
         }

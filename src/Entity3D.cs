@@ -377,9 +377,9 @@ namespace Avatar_SSBM
                 {
                     if (item == this) continue;
 
-                    Vector3 temp = checkForCollisions(item);
+                    Vector3 adjVector = checkForCollisions(item);
 
-                    if (temp != Vector3.Zero) onCollision(item, temp);
+                    if (adjVector != Vector3.Zero) onCollision(item, adjVector);
 
                 }
             }

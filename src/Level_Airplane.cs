@@ -7,7 +7,7 @@ namespace Avatar_SSBM
     public class Level_Airplane : Level
     {
         Model levelModel, levelModel_prop, levelModel_sky, levelModel_bgPlane;
-        Texture2D tempTexture, bgPlaneTex;
+        Texture2D levelTexture, bgPlaneTex;
 
         /// <summary>
         /// Angles for the propellers and sky dome, in radians.
@@ -67,7 +67,7 @@ namespace Avatar_SSBM
             levelModel_prop = Game1.INSTANCE.Content.Load<Model>("Models/Levels/airplane/hercules_propellor");
             levelModel_sky = Game1.INSTANCE.Content.Load<Model>("Models/Levels/airplane/hercules_sky");
             levelModel_bgPlane = Game1.INSTANCE.Content.Load<Model>("Models/Levels/airplane/bgPlane");
-            tempTexture = Game1.INSTANCE.Content.Load<Texture2D>("Models/Levels/airplane/hercules_tex");
+            levelTexture = Game1.INSTANCE.Content.Load<Texture2D>("Models/Levels/airplane/hercules_tex");
             bgPlaneTex = Game1.INSTANCE.Content.Load<Texture2D>("Models/Levels/airplane/bgPlane_UV");
         }
 
@@ -174,30 +174,30 @@ namespace Avatar_SSBM
             // origin.
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationX(plane_Rot) *
                 Matrix.CreateTranslation(new Vector3(0, 0, 25)), levelModel,
-            tempTexture);
+            levelTexture);
             // Each propeller spins about its own axis, is moved to its engine, and then pitched
             // with the plane so it stays attached.
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationZ(prop_Rot) *
                 Matrix.CreateTranslation(new Vector3(-185, -14.75f, 99)) *
                 Matrix.CreateRotationX(plane_Rot), levelModel_prop,
-            tempTexture);
+            levelTexture);
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationZ(prop_Rot) *
                 Matrix.CreateTranslation(new Vector3(-92, -14.75f, 99)) *
                 Matrix.CreateRotationX(plane_Rot), levelModel_prop,
-            tempTexture);
+            levelTexture);
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationZ(prop_Rot) *
                 Matrix.CreateTranslation(new Vector3(92, -14.75f, 99)) *
                 Matrix.CreateRotationX(plane_Rot), levelModel_prop,
-            tempTexture);
+            levelTexture);
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationZ(prop_Rot) *
                 Matrix.CreateTranslation(new Vector3(185, -14.75f, 99)) *
                 Matrix.CreateRotationX(plane_Rot), levelModel_prop,
-            tempTexture);
+            levelTexture);
 
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationZ(MathHelper.ToRadians(bgPlane1RotZ)) * Matrix.CreateTranslation(bgPlane1Pos), levelModel_bgPlane,
-                bgPlaneTex); ;
+                bgPlaneTex);
             Game1.INSTANCE.DrawRimLightModel(Matrix.CreateRotationZ(MathHelper.ToRadians(bgPlane2RotZ)) * Matrix.CreateTranslation(bgPlane2Pos), levelModel_bgPlane,
-                bgPlaneTex); ;
+                bgPlaneTex);
         }
     }
 }

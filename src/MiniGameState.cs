@@ -41,26 +41,26 @@ namespace Avatar_SSBM
         {
             GamePadState gps;
             GamePadState pgps;
-            switch ((int)index)
+            switch (index)
             {
                 // Any unexpected index reads player one's pad.
                 default:
-                case (int)PlayerIndex.One:
+                case PlayerIndex.One:
                     gps = game.Gps1;
                     pgps = game.Pgps1;
                     break;
 
-                case (int)PlayerIndex.Two:
+                case PlayerIndex.Two:
                     gps = game.Gps2;
                     pgps = game.Pgps2;
                     break;
 
-                case (int)PlayerIndex.Three:
+                case PlayerIndex.Three:
                     gps = game.Gps3;
                     pgps = game.Pgps3;
                     break;
 
-                case (int)PlayerIndex.Four:
+                case PlayerIndex.Four:
                     gps = game.Gps4;
                     pgps = game.Pgps4;
                     break;

@@ -108,8 +108,8 @@ namespace Avatar_SSBM
             }
 
             // Random size from 50 to 349; scale is the same as a multiplier, so 0.5 to 3.49.
-            int rando = Game1.RandomNumber.Next(50, 350);
-            float scale = rando * 0.01f;
+            int size = Game1.RandomNumber.Next(50, 350);
+            float scale = size * 0.01f;
             // Bigger sprites move slower: at scale 2 the velocity is (6, 2.5, 0), at scale 0.5 it
             // is (24, 10, 0).
             Vector3 vel = new Vector3(24.0f, 10.0f, 0.0f) / scale * 0.5f;
@@ -117,7 +117,7 @@ namespace Avatar_SSBM
             // 4000 + 750 = 4750.
             int lifespan = (int)(2000 / scale) + 750;
             pointSprite.SetParameters(position, particles_diffuse, particles_alpha, 0.5f, 0.015f,
-                new Vector3(rando), 1.0f, 0.0f, 0, lifespan, new Vector2(0.0f,0.75f), vel);
+                new Vector3(size), 1.0f, 0.0f, 0, lifespan, new Vector2(0.0f,0.75f), vel);
 
             return pointSprite;
         }
